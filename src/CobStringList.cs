@@ -364,10 +364,15 @@ namespace Brilara.Common
         private void setText(string value) {
             this.Clear();
             // Splits on Environment.NewLine only, so other line endings stay inside a line;
-            // getText adds a trailing newline, so reading it back adds one empty last line.
+            // the empty piece after the last newline (or of empty text) is no line, so text
+            // from getText reads back as the same lines.
             string[] strings = value.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-            foreach (string s in strings) {
-                this.Add(s);
+            int count = strings.Length;
+            if (strings[count - 1] == emptyString) {
+                count--;
+            }
+            for (int i = 0; i < count; i++) {
+                this.Add(strings[i]);
             }
         }
 
