@@ -156,9 +156,7 @@ namespace Brilara.Common
             if (value != null) {
                 // Quotes are doubled before any surrounding, so the outer quotes added next are
                 // never doubled themselves.
-                bool useDoubleQutotes = value.Contains(quoteChar);
-
-                if (useDoubleQutotes) {
+                if (value.Contains(quoteChar)) {
                     value = doubleQuotes(value);
                 }
 
