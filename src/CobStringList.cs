@@ -225,7 +225,7 @@ namespace Brilara.Common
 
         private string splitCommaString(string value, ref int index) {
             char ch;
-            int odd = 0;
+            int quoteCount = 0;
             int startIndex = index;
             int length = 0;
 
@@ -233,11 +233,11 @@ namespace Brilara.Common
                 ch = value[index];
                 // Quotes are counted, so a comma or space inside an open quoted run (odd count)
                 // does not end the item; "a b",c gives "a b" then c.
-                if (((ch == CommaSeparator) || (ch == spaceChar)) && (odd % 2 == 0)) {
+                if (((ch == CommaSeparator) || (ch == spaceChar)) && (quoteCount % 2 == 0)) {
                     break;
                 }
                 if (ch == quoteChar) {
-                    odd++;
+                    quoteCount++;
                 }
                 index++;
             }
